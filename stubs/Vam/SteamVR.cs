@@ -40,20 +40,21 @@ namespace Valve.VR
 
     public static class SteamVR_Actions
     {
-        public static readonly SteamVR_Action_Boolean default_Menu = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_UIInteract = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_TargetShow = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_CycleEngage = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_Select = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_TeleportShow = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_Teleport = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_GrabNavigate = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_SwapFreeMoveAxis = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_Grab = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_HoldGrab = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_RemoteGrab = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_RemoteHoldGrab = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_ToggleHand = new SteamVR_Action_Boolean();
-        public static readonly SteamVR_Action_Boolean default_HeadsetOnHead = new SteamVR_Action_Boolean();
+        public static readonly SteamVR_Action_Boolean
+            default_Menu = new(),
+            default_UIInteract = new(),
+            default_TargetShow = new(),
+            default_CycleEngage = new(),
+            default_Select = new(),
+            default_TeleportShow = new(),
+            default_Teleport = new(),
+            default_GrabNavigate = new(),
+            default_SwapFreeMoveAxis = new(),
+            default_Grab = new(),
+            default_HoldGrab = new(),
+            default_RemoteGrab = new(),
+            default_RemoteHoldGrab = new(),
+            default_ToggleHand = new(),
+            default_HeadsetOnHead = new();
     }
 }

@@ -35,6 +35,8 @@ static string Rest(string line, int n) => line.Trim().Split(' ', n + 1, StringSp
 
 static Atom AtomOf(string uid) => SuperController.singleton.GetAtomByUid(uid) ?? throw new ArgumentException("no atom " + uid);
 
+static IEnumerable<UIDynamic> Ui(string uid) => AtomOf(uid).gameObject.GetComponents<MVRScript>().SelectMany(p => p.ui);
+
 static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
 static SteamVR_Input_Sources Hand(string s) => s == "left" ? SteamVR_Input_Sources.LeftHand
@@ -58,7 +60,7 @@ static void Run(string[] w, string line)
             for (int i = w.Length > 1 ? int.Parse(w[1]) : 1; i > 0; i--) VamHost.RunFrame();
             break;
         case "ui/1":
-            foreach (UIDynamic e in AtomOf(w[1]).gameObject.GetComponents<MVRScript>().SelectMany(p => p.ui))
+            foreach (UIDynamic e in Ui(w[1]))
             {
                 if (e is UIDynamicTextField f) Console.WriteLine(f.text);
                 if (e is UIDynamicButton b) Console.WriteLine("[" + b.label + "]");
@@ -66,9 +68,8 @@ static void Run(string[] w, string line)
             break;
         case var c when c.StartsWith("click/") && w.Length > 2:
             string label = Rest(line, 2);
-            UIDynamicButton button = AtomOf(w[1]).gameObject.GetComponents<MVRScript>().SelectMany(p => p.ui)
-                .OfType<UIDynamicButton>().FirstOrDefault(b => b.label == label) ?? throw new ArgumentException("no button " + label);
-            button.button.onClick.Invoke();
+            UIDynamicButton button = Ui(w[1]).OfType<UIDynamicButton>().FirstOrDefault(b => b.label == label);
+            (button ?? throw new ArgumentException("no button " + label)).button.onClick.Invoke();
             break;
         case "clipboard/0":
             Console.WriteLine(GUIUtility.systemCopyBuffer);
