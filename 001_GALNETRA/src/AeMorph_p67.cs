@@ -40,7 +40,7 @@ namespace GALNETRA
                 sb.AppendLine("<ul>");
                 foreach (Component component in components)
                 {
-                    sb.AppendFormat("<li><b>{0}:</b> {1}</li>", "Component", component.name);
+                    sb.AppendFormat("<li><b>{0}:</b> {1}</li>", "Component", component.GetType().Name);
                 }
                 sb.AppendLine("</ul>");
             }

@@ -126,9 +126,10 @@ namespace GALNETRA.Tests
         {
             string html = new SceneHierarchyHTMLGenerator().GenerateSceneHierarchyHTML();
 
-            Assert.StartsWith("<ul>\n<li><b>GameObject:</b> CoreControl<ul>", html);
+            // Each component shows its type.
+            Assert.StartsWith("<ul>\n<li><b>GameObject:</b> CoreControl<ul>\n<li><b>Component:</b> Transform</li>", html);
             // Hands, the last root, closes after its child.
-            Assert.EndsWith("<li><b>GameObject:</b> reParentObject<ul>\n<li><b>Component:</b> reParentObject</li></ul>\n</li>\n</ul>\n</li>\n</ul>\n", html);
+            Assert.EndsWith("<li><b>GameObject:</b> reParentObject<ul>\n<li><b>Component:</b> Transform</li></ul>\n</li>\n</ul>\n</li>\n</ul>\n", html);
         }
 
         [Fact]
