@@ -76,7 +76,7 @@ namespace GALNETRA
             float vibrationStrength = float.Parse(options["vibrationStrength"]);
             // The strength is clamped to 0..255 before the cast so that values outside that range
             // don't wrap around when stored in a byte.
-            byte vibrationStrengthByte = (byte)Mathf.Clamp(vibrationStrength, 0f, 255f);
+            byte vibrationStrengthByte = (byte)Mathf.Clamp(vibrationStrength, 0f, byte.MaxValue);
             float steamDuration = float.Parse(options["steamDuration"]);
             float steamFrequency = float.Parse(options["steamFrequency"]);
             float steamAmplitude = float.Parse(options["steamAmplitude"]);
@@ -119,7 +119,7 @@ namespace GALNETRA
                 // The SteamVR amplitude is scaled by the strength as a fraction of 255. For
                 // example, a strength of 127.5 halves steamAmplitude. Here, unlike the OVR path,
                 // the strength is not clamped.
-                action.Execute(0, steamDuration, steamFrequency, steamAmplitude * vibrationStrength / 255.0f, sourceTrigger);
+                action.Execute(0, steamDuration, steamFrequency, steamAmplitude * vibrationStrength / byte.MaxValue, sourceTrigger);
             }
         }
         public void ExtraLibrariesSteamControls(bool s)
