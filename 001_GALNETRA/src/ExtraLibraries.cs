@@ -92,7 +92,7 @@ namespace GALNETRA
                 if (vibratingRight > 0) return;
                 vibratingRight = delayVibrate;
             }
-            byte[] _clipSamples = new byte[] { vibrationStrengthByte };
+            byte[] clipSamples = new byte[] { vibrationStrengthByte };
             // SteamVR device index convention: 0 is the right hand and 1 is the left.
             int controllerIndex = isLeft ? 1 : 0;//0 right, 1 left
             if (SuperController.singleton.isOVR)
@@ -106,7 +106,7 @@ namespace GALNETRA
                 }
                 else
                 {
-                    OVRHaptics.RightChannel.Preempt(new OVRHapticsClip(_clipSamples, _clipSamples.Length));
+                    OVRHaptics.RightChannel.Preempt(new OVRHapticsClip(clipSamples, clipSamples.Length));
                 }
                 // Queued OVR haptic samples only reach the controller when the channels are
                 // processed, so this call must follow the Preempt.

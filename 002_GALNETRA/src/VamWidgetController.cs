@@ -94,8 +94,8 @@ namespace GALNETRA
 
 			b.RegisterFunction(callbackName, delegate (JSONNode args)
 			{
-				Atom CoreControl = SuperController.singleton.GetAtomByUid("CoreControl");
-				CoreControl.gameObject.BroadcastMessage(args[0].Value.ToString(), args[1].Value.ToString());
+				Atom coreControl = SuperController.singleton.GetAtomByUid("CoreControl");
+				coreControl.gameObject.BroadcastMessage(args[0].Value.ToString(), args[1].Value.ToString());
 			});
 		}
 
@@ -194,9 +194,9 @@ namespace GALNETRA
 			SuperController.singleton.onSceneLoadedHandlers += OnSceneLoaded;
 		}
 
-		private UIDynamic CreateSpacer_p67(MVRScript X, float height, bool rightSide)
+		private UIDynamic CreateSpacer_p67(MVRScript script, float height, bool rightSide)
 		{
-			UIDynamic spacer = X.CreateSpacer(rightSide);
+			UIDynamic spacer = script.CreateSpacer(rightSide);
 			spacer.height = height;
 			return spacer;
 		}
